@@ -4,22 +4,10 @@ using System.Data;
 using System.Linq;
 using IPoint.Entities;
 using IPoint.Commons.Exceptions;
-using IPoint.Data.Facturacion;
-using IPoint.Commons.Contexto;
 using IPoint.Commons.Utils;
-using IPoint.Commons.Utils.Shared;
-using IPoint.Commons.Types;
 using System.Transactions;
-using IPoint.Data.Reports;
-using System.Data.SqlClient;
-using IPoint.Data.Common;
-using IPoint.Data.GestionCuentasCobro;
-using IPoint.Data.Tipos;
-using IPoint.Data.Ventas;
-using IPoint.Common.BL.Handler;
 using IPoint.Data;
-using System.Data.Entity;
-using GestionCuentasCobroData = IPoint.Data.GestionCuentasCobro;
+using Microsoft.EntityFrameworkCore;
 
 namespace IPoint.Common.BL
 {

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace IPoint.Entities
+{
+    public class Factura : Documento
+    {
+        public decimal? ImportePendiente { get; set; }
+        public List<FacturaVencimiento> Vencimientos { get; set; } = new List<FacturaVencimiento>();
+    }
+}
