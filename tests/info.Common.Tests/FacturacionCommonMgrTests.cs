@@ -67,15 +67,18 @@ namespace IPoint.Common.Tests
                 TipoDocumento = new TipoDocumento(),
                 Vencimientos = { new FacturaVencimiento { Importe = 121 } }
             });
+            var pagada = Store(new FacturaCompra { TotalFinalIVAIncl = 50, TipoDocumento = new TipoDocumento() });
             var recibo = new Recibo();
+            recibo.DocumentosPagos.Add(new ReciboDocumentoPago { IDDocumentoPago = pagada.IDDocumento, MontoPago = 10 });
             recibo.VencimientosPagos.Add(new ReciboVencimientoPago { IDFacturaTEMP = factura.IDDocumento, IDVencimientoCompra = factura.Vencimientos[0].ID, MontoPago = 21 });
 
             new FacturacionCommonMgr(connectionString).SaveReciboCompra(recibo);
 
             using (var context = new IPointEntities(connectionString))
             {
-                var guardada = context.EmptyFacturaCompraSet.Include(x => x.Vencimientos).Single();
+                var guardada = context.EmptyFacturaCompraSet.Include(x => x.Vencimientos).Single(x => x.IDDocumento == factura.IDDocumento);
                 Assert.Equal(100, guardada.ImportePendiente);
+                Assert.Equal(40, context.EmptyFacturaCompraSet.Single(x => x.IDDocumento == pagada.IDDocumento).ImportePendiente);
                 Assert.Equal(100, guardada.Vencimientos.Single().ImportePendiente);
                 Assert.Single(context.EmptyReciboSet.Single().VencimientosPagos);
             }

@@ -116,6 +116,11 @@ namespace IPoint.Common.BL
                     FacturaCompra factura = facturas.Where(x => x.IDDocumento == docPago.IDDocumentoPago).FirstOrDefault();
                     if (factura != null)
                     {
+                        if (!factura.ImportePendiente.HasValue && !factura.TipoDocumento.EsContado)
+                        {
+                            factura.ImportePendiente = factura.TotalFinalIVAIncl;
+                        }
+
                         decimal importeTotal = docPago.MontoPago + docPago.ImporteDescuento;
                         if (Math.Abs(importeTotal) > Math.Abs(factura.ImportePendiente.Value))
                             throw new BusinessException(
